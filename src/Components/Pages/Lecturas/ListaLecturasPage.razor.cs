@@ -56,16 +56,17 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
                 stack.AddAttribute(14, "ValueExpression", (Expression<Func<int>>)(() => valor));
                 stack.AddAttribute(15, "Items", (RenderFragment)(items =>
                 {
-                    // The item values 1 and 0 are what CargaGrid tests against. Changing them here
-                    // requires changing the comparison there too.
+                    // The item values 0 and 1 are what CargaGrid tests against: "Por Leer" is 0,
+                    // the value the page opens with. Changing them here requires changing the
+                    // comparison there too.
                     items.OpenComponent<RadzenSelectBarItem>(16);
                     items.AddAttribute(17, "Text", "Por Leer");
-                    items.AddAttribute(18, "Value", 1);
+                    items.AddAttribute(18, "Value", 0);
                     items.CloseComponent();
 
                     items.OpenComponent<RadzenSelectBarItem>(19);
                     items.AddAttribute(20, "Text", "Todos");
-                    items.AddAttribute(21, "Value", 0);
+                    items.AddAttribute(21, "Value", 1);
                     items.CloseComponent();
                 }));
                 stack.CloseComponent();
