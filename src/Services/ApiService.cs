@@ -24,6 +24,10 @@ namespace LecturasFENLELIODaldemex.Services
         private HttpClient _httpClient;
 
         private string apikey = "YOUR_API_KEY";
+        /// <summary>
+        /// Base address of the readings web service, from the LECTURAS_API_URL environment variable.
+        /// </summary>
+        private string apiUrl = Environment.GetEnvironmentVariable("LECTURAS_API_URL") ?? "https://lecturas.example/api/";
 
         //LecturaModels
         private DataModel dataModel;
@@ -35,12 +39,11 @@ namespace LecturasFENLELIODaldemex.Services
         private IEnumerable<LecturaTable> listaLecturas;
         private LecturaTable lecturaTable;
         /// <summary>
-        /// Filled by GetLecturas and appended to by SubirLecturas, so a batch upload after a
-        /// download also sends every downloaded row.
+        /// Filled by GetLecturas and by SubirLecturas, which starts it empty on each call.
         /// </summary>
         private List<DataModel> dataModels = new List<DataModel>();
         /// <summary>
-        /// Never cleared, so a second GetLecturas returns the earlier rows again plus the new ones.
+        /// Started empty on each GetLecturas.
         /// </summary>
         private List<LecturaTable> listaLecturasTable = new List<LecturaTable>();
 
@@ -49,7 +52,7 @@ namespace LecturasFENLELIODaldemex.Services
         private SectorTable sectorTable;
         private SectorRootModel raizSector;
         /// <summary>
-        /// Never cleared, so a second GeSectores call returns duplicate sectors.
+        /// Started empty on each GeSectores.
         /// </summary>
         private List<SectorTable> listaSectorTable = new List<SectorTable>();
 
@@ -68,6 +71,7 @@ namespace LecturasFENLELIODaldemex.Services
                 // With a fresh database this row is created with Codigo 0, so the request is sent
                 // with idAcueducto=0.
                 config = await _configService.GetConfigAsync(1);   
+                listaSectorTable = new List<SectorTable>();
 
                 HttpClientHandler httpClient = new HttpClientHandler();
                 httpClient.SslProtocols =
@@ -79,7 +83,7 @@ namespace LecturasFENLELIODaldemex.Services
                 _httpClient.Timeout = TimeSpan.FromMinutes(5);
                 // The full request URL, query string included, goes into BaseAddress and is passed
                 // back to GetAsync as an absolute URI.
-                _httpClient.BaseAddress = new Uri("https://lecturas.example/api/" + $"GetSectores?idAcueducto={config.Codigo}");
+                _httpClient.BaseAddress = new Uri(apiUrl + $"GetSectores?idAcueducto={config.Codigo}");
 
                 HttpResponseMessage httpResponse = await _httpClient.GetAsync(_httpClient.BaseAddress);
 
@@ -121,6 +125,7 @@ namespace LecturasFENLELIODaldemex.Services
             try
             {
                 config = await _configService.GetConfigAsync(1);
+                listaLecturasTable = new List<LecturaTable>();
                 HttpClientHandler httpClient = new HttpClientHandler();
                 httpClient.SslProtocols =
           System.Security.Authentication.SslProtocols.Tls12 |
@@ -129,7 +134,7 @@ namespace LecturasFENLELIODaldemex.Services
                 _httpClient = new HttpClient(httpClient);
                 _httpClient.DefaultRequestHeaders.Add("ApiKey", apikey);
                 _httpClient.Timeout = TimeSpan.FromMinutes(5);
-                _httpClient.BaseAddress = new Uri("https://lecturas.example/api/" + $"GetLecturasBySector?idAcueducto={config.Codigo}&idSectors");
+                _httpClient.BaseAddress = new Uri(apiUrl + $"GetLecturasBySector?idAcueducto={config.Codigo}&idSectors");
 
                 HttpResponseMessage httpResponse = await _httpClient.GetAsync(_httpClient.BaseAddress);
 
@@ -177,7 +182,7 @@ namespace LecturasFENLELIODaldemex.Services
                 _httpClient = new HttpClient(httpClient);
                 _httpClient.DefaultRequestHeaders.Add("ApiKey", apikey);
                 _httpClient.Timeout = TimeSpan.FromMinutes(5);
-                _httpClient.BaseAddress = new Uri("https://lecturas.example/api/" + $"UpdateLectura?idAcueducto={config.Codigo}");
+                _httpClient.BaseAddress = new Uri(apiUrl + $"UpdateLectura?idAcueducto={config.Codigo}");
 
 
                 var _stringContent = new StringContent(System.Text.Json.JsonSerializer.Serialize(dataModel), Encoding.UTF8, "application/json");
@@ -201,10 +206,9 @@ namespace LecturasFENLELIODaldemex.Services
             try
             {
                 config = await _configService.GetConfigAsync(1);
+                dataModels = new List<DataModel>();
                 foreach (var lectura in listaLecturas)
                 {
-                    // Appends to the shared dataModels list without clearing it, so earlier rows
-                    // go out again.
                     MapLectura(lectura); dataModels.Add(dataModel);
                 }
 
@@ -216,7 +220,7 @@ namespace LecturasFENLELIODaldemex.Services
                 _httpClient = new HttpClient(httpClient);
                 _httpClient.DefaultRequestHeaders.Add("ApiKey", apikey);
                 _httpClient.Timeout = TimeSpan.FromMinutes(5);
-                _httpClient.BaseAddress = new Uri("https://lecturas.example/api/" + $"UpdateLecturas?idAcueducto={config.Codigo}");
+                _httpClient.BaseAddress = new Uri(apiUrl + $"UpdateLecturas?idAcueducto={config.Codigo}");
 
 
                 var _stringContent = new StringContent(System.Text.Json.JsonSerializer.Serialize(dataModels), Encoding.UTF8, "application/json");
