@@ -37,6 +37,22 @@ namespace LecturasFENLELIODaldemex.Tests
         }
 
         [Fact]
+        public async Task Setupdb_llamado_mientras_corre_vuelve_con_las_tablas_creadas()
+        {
+            // A few new stores: the first calls of a run are often too slow to show the race.
+            for (var vez = 0; vez < 5; vez++)
+            {
+                var db = new DatabaseService(Path.Combine(Path.GetTempPath(), $"lecturas-{Guid.NewGuid():N}.db3"));
+
+                var primera = db.Setupdb();
+                await db.Setupdb();
+
+                Assert.Equal(3, await db.database.ExecuteScalarAsync<int>("select count(*) from sqlite_master where type = 'table'"));
+                await primera;
+            }
+        }
+
+        [Fact]
         public async Task ConfigService_crea_la_fila_1_una_sola_vez()
         {
             using var ctx = new Contexto();

@@ -10,6 +10,7 @@ namespace LecturasFENLELIODaldemex.Services
     {
         public SQLiteAsyncConnection database;
         private string _dbPath;
+        private readonly SemaphoreSlim _setup = new SemaphoreSlim(1, 1);
 
         public DatabaseService(string dbPath)
         {
@@ -17,19 +18,28 @@ namespace LecturasFENLELIODaldemex.Services
         }
 
         /// <summary>
-        /// Runs only once; later calls return right away while the connection is set.
+        /// Runs only once; a call made while it runs waits until the tables exist, and later calls
+        /// return right away.
         /// </summary>
         public async Task Setupdb()
         {
-            if (database != null)
-                return;            
-            // The second argument makes SQLite-net store DateTime values as ticks.
-            database = new SQLiteAsyncConnection(_dbPath, true);
-                       
-            // CreateTableAsync also adds missing columns to tables that already exist.
-            await database.CreateTableAsync<ConfigTable>();
-            await database.CreateTableAsync<SectorTable>();
-            await database.CreateTableAsync<LecturaTable>();
+            await _setup.WaitAsync();
+            try
+            {
+                if (database != null)
+                    return;            
+                // The second argument makes SQLite-net store DateTime values as ticks.
+                database = new SQLiteAsyncConnection(_dbPath, true);
+                           
+                // CreateTableAsync also adds missing columns to tables that already exist.
+                await database.CreateTableAsync<ConfigTable>();
+                await database.CreateTableAsync<SectorTable>();
+                await database.CreateTableAsync<LecturaTable>();
+            }
+            finally
+            {
+                _setup.Release();
+            }
         }
     }
 }
