@@ -25,6 +25,10 @@ namespace LecturasFENLELIODaldemex.Tests
     {
         public ConcurrentQueue<string> Avisos { get; } = new ConcurrentQueue<string>();
         public bool Respuesta { get; set; } = true;
+        /// <summary>
+        /// Runs as each alert with one button opens, while the page waits for it.
+        /// </summary>
+        public Action AlAvisar { get; set; }
 
         public override Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
         {
@@ -34,6 +38,7 @@ namespace LecturasFENLELIODaldemex.Tests
 
         public override Task DisplayAlert(string title, string message, string cancel)
         {
+            AlAvisar?.Invoke();
             Avisos.Enqueue($"{title}: {message}");
             return Task.CompletedTask;
         }

@@ -21,6 +21,8 @@ namespace LecturasFENLELIODaldemex.Tests
             using var ctx = new Contexto();
             await ctx.UsarCodigo(3);
             var cut = ctx.Render<CargaLecturasPage>();
+            var guardadasAlAvisar = new List<int>();
+            ctx.Pagina.AlAvisar = () => guardadasAlAvisar.Add(ctx.Lecturas().Count);
 
             for (var vez = 1; vez <= 2; vez++)
             {
@@ -28,6 +30,8 @@ namespace LecturasFENLELIODaldemex.Tests
                 await Contexto.Hasta(() => ctx.Pagina.Avisos.Count == vez && ctx.Lecturas().Count == 3);
             }
 
+            ctx.Pagina.AlAvisar = null;
+            Assert.Equal(new[] { 3, 3 }, guardadasAlAvisar);
             Assert.All(ctx.Pagina.Avisos, a => Assert.Equal("Información: Se han Cargado:  3 registros", a));
             var sectores = await ctx.Db.database.Table<SectorTable>().ToListAsync();
             Assert.Equal(new[] { "5 Este 1", "7 Oeste 2" }, sectores.Select(s => $"{s.IdSector} {s.Nombre} {s.Pos}").OrderBy(s => s));
@@ -43,6 +47,15 @@ namespace LecturasFENLELIODaldemex.Tests
             Assert.StartsWith("Existen Lecturas:", ctx.Pagina.Avisos.Last());
             Assert.Equal(new[] { 0, 1, 0 }, ctx.Lecturas().Select(l => l.EstadoLectura));
             Assert.Equal(2, await ctx.Db.database.Table<SectorTable>().CountAsync());
+
+            // A download that fails is told, and the spinner goes.
+            Environment.SetEnvironmentVariable("LECTURAS_API_URL", web.Url + "no-existe/");
+            var fallida = ctx.Render<CargaLecturasPage>();
+            ctx.Pagina.Respuesta = true;
+            fallida.Find("button").Click();
+            await Contexto.Hasta(() => ctx.Pagina.Avisos.Count == 5);
+            Assert.StartsWith("Error: No se pudieron cargar las lecturas", ctx.Pagina.Avisos.Last());
+            fallida.WaitForAssertion(() => Assert.Empty(fallida.FindAll(".rz-progressbar-circular")));
         }
 
         [Fact]

@@ -52,9 +52,9 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
                     itemCargados = 0;
                     foreach (LecturaTable lectura in listaLecturas)
                     {
-                        _lecturaService.AddLecturaAsync(lectura);
-                        // Counts each row as it is handed to the service, so the total in the
-                        // alert is the number of rows the API returned.
+                        await _lecturaService.AddLecturaAsync(lectura);
+                        // Counts each row once it is stored, so the total in the alert is the
+                        // number of rows the API returned and the store now holds.
                         itemCargados++;
                     }
                     showProgress = false;
@@ -63,10 +63,11 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
                 }
                 Console.WriteLine("Cargar lecturas");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 Console.WriteLine("ERROR");
-
+                showProgress = false;
+                await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Error", $"No se pudieron cargar las lecturas: {ex.Message}", "Ok");
             }
         }
 
