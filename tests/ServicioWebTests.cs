@@ -113,6 +113,14 @@ namespace LecturasFENLELIODaldemex.Tests
             await Contexto.Hasta(() => ctx.Pagina.Avisos.Count == 4);
             Assert.Equal(new[] { "Información: Se van a subir:  2 registros", "Información: Registros subidos" }, ctx.Pagina.Avisos.Skip(2));
             Assert.Equal(new[] { 111, 0, 333 }, web.Lecturas(3).OrderBy(l => l.codDetalle).Select(l => l.lectActual));
+
+            // An upload that fails is told, and the spinner goes.
+            Environment.SetEnvironmentVariable("LECTURAS_API_URL", web.Url + "no-existe/");
+            var fallida = ctx.Render<SubirLecturasPage>();
+            fallida.Find("button").Click();
+            await Contexto.Hasta(() => ctx.Pagina.Avisos.Count == 6);
+            Assert.StartsWith("Error: No se pudieron subir las lecturas", ctx.Pagina.Avisos.Last());
+            fallida.WaitForAssertion(() => Assert.Empty(fallida.FindAll(".rz-progressbar-circular")));
         }
 
         [Fact]

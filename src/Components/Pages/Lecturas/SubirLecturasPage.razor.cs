@@ -121,9 +121,17 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
                     // The alert is awaited, so the upload starts only after the user dismisses it.
                     // The spinner stays visible meanwhile.
                     await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Información", $"Se van a subir:  {listaLecturas.Count()} registros", "Ok");
-                    // If SubirLecturas throws, the lines below do not run. The spinner then stays
-                    // on and no success alert is shown.
-                    await _apiService.SubirLecturas(listaLecturas);
+                    try
+                    {
+                        await _apiService.SubirLecturas(listaLecturas);
+                    }
+                    catch (Exception ex)
+                    {
+                        showProgress = false;
+                        StateHasChanged();
+                        await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Error", $"No se pudieron subir las lecturas: {ex.Message}", "Ok");
+                        return;
+                    }
                     showProgress = false;
                     StateHasChanged();
                     await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Información", "Registros subidos", "Ok");
