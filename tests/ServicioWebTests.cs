@@ -83,6 +83,21 @@ namespace LecturasFENLELIODaldemex.Tests
             negativa.Find("form").Submit();
             await Contexto.Hasta(() => ctx.Pagina.Avisos.Count == 2);
             Assert.StartsWith("Consumo Negativo:", ctx.Pagina.Avisos.Last());
+
+            // An upload that fails leaves the reading saved, for Subir Lecturas to send.
+            Environment.SetEnvironmentVariable("LECTURAS_API_URL", web.Url + "no-existe/");
+            var errores = new List<object>();
+            ctx.Renderer.UnhandledSynchronizationException += (_, e) => errores.Add(e.ExceptionObject);
+            var sinServicio = ctx.Render<LecturaPage>(p => p.Add(x => x.IdDetalle, 32));
+            sinServicio.WaitForAssertion(() => Assert.Contains("Abonado 32", sinServicio.Find("h3").TextContent));
+            sinServicio.Find("input[name=Anterior]:not([readonly])").Change("230");
+            sinServicio.Find("form").Submit();
+            await Contexto.Hasta(() => ctx.Pagina.Avisos.Count == 3);
+            // The page does not await the upload: time for it to fail.
+            await Task.Delay(500);
+            Assert.Empty(errores);
+            Assert.Equal("Guardar: Lectura Actualizada", ctx.Pagina.Avisos.Last());
+            Assert.Equal((230, 1), ctx.Lecturas().Where(l => l.IdDetalle == 32).Select(l => (l.Actual, l.EstadoLectura)).Single());
         }
 
         [Fact]

@@ -104,7 +104,15 @@ public partial class LecturaPage
         // for later saves.
         if (hasInternet)
         {
-            await _apiService.SubirLectura(lectura);
+            try
+            {
+                await _apiService.SubirLectura(lectura);
+            }
+            catch (Exception)
+            {
+                // The reading stays saved in state 1, so Subir Lecturas sends it later.
+                Console.WriteLine("ERROR");
+            }
         }
     }
     private async void CheckInternet()
