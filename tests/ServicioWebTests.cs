@@ -139,13 +139,13 @@ namespace LecturasFENLELIODaldemex.Tests
         }
 
         [Fact]
-        public async Task GeSectores_lanza_si_la_respuesta_no_es_correcta()
+        public async Task GetSectores_lanza_si_la_respuesta_no_es_correcta()
         {
             await using var web = await ServicioWeb.Iniciar();
             Environment.SetEnvironmentVariable("LECTURAS_API_URL", web.Url + "no-existe/");
             using var ctx = new Contexto();
 
-            await Assert.ThrowsAsync<HttpRequestException>(() => new ApiService(new ConfigService(ctx.Db)).GeSectores());
+            await Assert.ThrowsAsync<HttpRequestException>(() => new ApiService(new ConfigService(ctx.Db)).GetSectores());
         }
     }
 }

@@ -9,7 +9,7 @@ namespace LecturasFENLELIODaldemex.Interfaces
     {
         Task<bool> SubirLectura(LecturaTable lectura);   
         Task<bool> SubirLecturas(IEnumerable<LecturaTable> listaLecturas);
-        Task<IEnumerable<SectorTable>> GeSectores();
+        Task<IEnumerable<SectorTable>> GetSectores();
         Task<IEnumerable<LecturaTable>> GetLecturas();
 
     }

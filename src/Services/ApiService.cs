@@ -52,7 +52,7 @@ namespace LecturasFENLELIODaldemex.Services
         private SectorTable sectorTable;
         private SectorRootModel raizSector;
         /// <summary>
-        /// Started empty on each GeSectores.
+        /// Started empty on each GetSectores.
         /// </summary>
         private List<SectorTable> listaSectorTable = new List<SectorTable>();
 
@@ -64,7 +64,7 @@ namespace LecturasFENLELIODaldemex.Services
         /// Downloads the sectors for the configured Codigo; an HTTP error status throws from
         /// EnsureSuccessStatusCode and is rethrown after logging.
         /// </summary>
-        public async Task<IEnumerable<SectorTable>> GeSectores()
+        public async Task<IEnumerable<SectorTable>> GetSectores()
         {
             try
             {

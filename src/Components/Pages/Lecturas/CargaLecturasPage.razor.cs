@@ -43,7 +43,7 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
                     // Local readings and sectors are wiped before the download, so the store ends
                     // up holding only what the API returns.
                     await BorraRegistros();
-                    listaSectores = await _apiService.GeSectores();
+                    listaSectores = await _apiService.GetSectores();
                     foreach (SectorTable sector in listaSectores)
                     {
                         await _sectorService.AddUpdateSectorAsync(sector);
