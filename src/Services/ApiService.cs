@@ -2,7 +2,6 @@ using LecturasFENLELIODaldemex.Data;
 using LecturasFENLELIODaldemex.Interfaces;
 using System.Text;
 using LecturasFENLELIODaldemex.Data.ApiModels;
-using LecturasFENLELIODaldemex.Services;
 
 namespace LecturasFENLELIODaldemex.Services
 {
@@ -36,7 +35,6 @@ namespace LecturasFENLELIODaldemex.Services
         /// calls.
         /// </summary>
         private RootModel raizLectura;
-        private IEnumerable<LecturaTable> listaLecturas;
         private LecturaTable lecturaTable;
         /// <summary>
         /// Filled by GetLecturas and by SubirLecturas, which starts it empty on each call.
@@ -73,12 +71,12 @@ namespace LecturasFENLELIODaldemex.Services
                 config = await _configService.GetConfigAsync(1);   
                 listaSectorTable = new List<SectorTable>();
 
-                HttpClientHandler httpClient = new HttpClientHandler();
-                httpClient.SslProtocols =
+                HttpClientHandler httpClientHandler = new HttpClientHandler();
+                httpClientHandler.SslProtocols =
           System.Security.Authentication.SslProtocols.Tls12 |
           System.Security.Authentication.SslProtocols.Tls13;
 
-                _httpClient = new HttpClient(httpClient);
+                _httpClient = new HttpClient(httpClientHandler);
                 _httpClient.DefaultRequestHeaders.Add("ApiKey", apikey);
                 _httpClient.Timeout = TimeSpan.FromMinutes(5);
                 // The full request URL, query string included, goes into BaseAddress and is passed
@@ -126,12 +124,12 @@ namespace LecturasFENLELIODaldemex.Services
             {
                 config = await _configService.GetConfigAsync(1);
                 listaLecturasTable = new List<LecturaTable>();
-                HttpClientHandler httpClient = new HttpClientHandler();
-                httpClient.SslProtocols =
+                HttpClientHandler httpClientHandler = new HttpClientHandler();
+                httpClientHandler.SslProtocols =
           System.Security.Authentication.SslProtocols.Tls12 |
           System.Security.Authentication.SslProtocols.Tls13;
 
-                _httpClient = new HttpClient(httpClient);
+                _httpClient = new HttpClient(httpClientHandler);
                 _httpClient.DefaultRequestHeaders.Add("ApiKey", apikey);
                 _httpClient.Timeout = TimeSpan.FromMinutes(5);
                 _httpClient.BaseAddress = new Uri(apiUrl + $"GetLecturasBySector?idAcueducto={config.Codigo}&idSectors");
@@ -143,7 +141,7 @@ namespace LecturasFENLELIODaldemex.Services
                 {
                     var respuesta = await httpResponse.Content.ReadAsStringAsync();
                     Console.WriteLine(respuesta);
-                    raizLectura = System.Text.Json.JsonSerializer.Deserialize<LecturasFENLELIODaldemex.Data.ApiModels.RootModel>(respuesta);
+                    raizLectura = System.Text.Json.JsonSerializer.Deserialize<RootModel>(respuesta);
                     dataModels = raizLectura.data;
 
                 }
@@ -174,20 +172,20 @@ namespace LecturasFENLELIODaldemex.Services
                 // MapLectura does not set it.
                 MapLectura(lectura);  
 
-                HttpClientHandler httpClient = new HttpClientHandler();
-                httpClient.SslProtocols =
+                HttpClientHandler httpClientHandler = new HttpClientHandler();
+                httpClientHandler.SslProtocols =
           System.Security.Authentication.SslProtocols.Tls12 |
           System.Security.Authentication.SslProtocols.Tls13;
 
-                _httpClient = new HttpClient(httpClient);
+                _httpClient = new HttpClient(httpClientHandler);
                 _httpClient.DefaultRequestHeaders.Add("ApiKey", apikey);
                 _httpClient.Timeout = TimeSpan.FromMinutes(5);
                 _httpClient.BaseAddress = new Uri(apiUrl + $"UpdateLectura?idAcueducto={config.Codigo}");
 
 
-                var _stringContent = new StringContent(System.Text.Json.JsonSerializer.Serialize(dataModel), Encoding.UTF8, "application/json");
+                var stringContent = new StringContent(System.Text.Json.JsonSerializer.Serialize(dataModel), Encoding.UTF8, "application/json");
 
-                HttpResponseMessage httpResponse = await _httpClient.PostAsync(_httpClient.BaseAddress, _stringContent);
+                HttpResponseMessage httpResponse = await _httpClient.PostAsync(_httpClient.BaseAddress, stringContent);
 
                 httpResponse.EnsureSuccessStatusCode();
                 return true;
@@ -212,20 +210,20 @@ namespace LecturasFENLELIODaldemex.Services
                     MapLectura(lectura); dataModels.Add(dataModel);
                 }
 
-                HttpClientHandler httpClient = new HttpClientHandler();
-                httpClient.SslProtocols =
+                HttpClientHandler httpClientHandler = new HttpClientHandler();
+                httpClientHandler.SslProtocols =
           System.Security.Authentication.SslProtocols.Tls12 |
           System.Security.Authentication.SslProtocols.Tls13;
 
-                _httpClient = new HttpClient(httpClient);
+                _httpClient = new HttpClient(httpClientHandler);
                 _httpClient.DefaultRequestHeaders.Add("ApiKey", apikey);
                 _httpClient.Timeout = TimeSpan.FromMinutes(5);
                 _httpClient.BaseAddress = new Uri(apiUrl + $"UpdateLecturas?idAcueducto={config.Codigo}");
 
 
-                var _stringContent = new StringContent(System.Text.Json.JsonSerializer.Serialize(dataModels), Encoding.UTF8, "application/json");
+                var stringContent = new StringContent(System.Text.Json.JsonSerializer.Serialize(dataModels), Encoding.UTF8, "application/json");
 
-                HttpResponseMessage httpResponse = await _httpClient.PostAsync(_httpClient.BaseAddress, _stringContent);
+                HttpResponseMessage httpResponse = await _httpClient.PostAsync(_httpClient.BaseAddress, stringContent);
 
                 httpResponse.EnsureSuccessStatusCode();
                 return true;
