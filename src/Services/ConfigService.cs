@@ -46,14 +46,14 @@ namespace LecturasFENLELIODaldemex.Services
             // returned.
             await _dbService.database.UpdateAsync(configTable);
 
-            return await Task.FromResult(true);
+            return true;
         }
 
         public async Task<bool> AddConfigAsync(ConfigTable configTable)
         {
             await _dbService.database.InsertAsync(configTable);
 
-            return await Task.FromResult(true);
+            return true;
         }
     }
 }

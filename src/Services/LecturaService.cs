@@ -19,21 +19,21 @@ namespace LecturasFENLELIODaldemex.Services
         public async Task<IEnumerable<LecturaTable>> GetAllLecturasAsync()
         {
 
-            return await Task.FromResult(new List<LecturaTable>(await _dbService.database.Table<LecturaTable>()
-                .OrderBy(p => p.Posicion).ToListAsync()));
+            return await _dbService.database.Table<LecturaTable>()
+                .OrderBy(p => p.Posicion).ToListAsync();
         }
         public async Task<IEnumerable<LecturaTable>> GetAllLecturasbyEstadoAsync(int estadoLectura)
         {
 
-            return await Task.FromResult(new List<LecturaTable>(await _dbService.database.Table<LecturaTable>()
-                .Where(e=>e.EstadoLectura == estadoLectura).OrderBy(p => p.Posicion).ToListAsync()));
+            return await _dbService.database.Table<LecturaTable>()
+                .Where(e=>e.EstadoLectura == estadoLectura).OrderBy(p => p.Posicion).ToListAsync();
         }
 
         public async Task<IEnumerable<LecturaTable>> GetLecturasbySectorAsync(int IdSector)
         {
 
-            return await Task.FromResult(new List<LecturaTable>(await _dbService.database.Table<LecturaTable>()
-                .Where(s => s.IdSector == IdSector).OrderBy(p => p.Posicion).ToListAsync()));
+            return await _dbService.database.Table<LecturaTable>()
+                .Where(s => s.IdSector == IdSector).OrderBy(p => p.Posicion).ToListAsync();
         }
         /// <summary>
         /// Returns the sector's rows whose EstadoLectura is anything except 1, ordered by route
@@ -42,9 +42,9 @@ namespace LecturasFENLELIODaldemex.Services
         public async Task<IEnumerable<LecturaTable>> GetLecturasbySectorEstadoAsync(int IdSector)
         {
 
-            return await Task.FromResult(new List<LecturaTable>(await _dbService.database.Table<LecturaTable>()
+            return await _dbService.database.Table<LecturaTable>()
                 .Where(s => s.IdSector == IdSector && s.EstadoLectura != 1)
-                .OrderBy(p => p.Posicion).ToListAsync()));
+                .OrderBy(p => p.Posicion).ToListAsync();
         }
         /// <summary>
         /// Any error, including a connection that is not open yet, is logged and reported as a
@@ -88,7 +88,7 @@ namespace LecturasFENLELIODaldemex.Services
                 await _dbService.database.InsertAsync(lecturaTable);
             }
             
-            return await Task.FromResult(true);
+            return true;
         }
 
         public async Task<bool> AddLecturaAsync(LecturaTable lecturaTable)
@@ -99,7 +99,7 @@ namespace LecturasFENLELIODaldemex.Services
                 await _dbService.database.InsertAsync(lecturaTable);
             
 
-            return await Task.FromResult(true);
+            return true;
         }
 
         public async Task<int> DeleteLecturasAsync()

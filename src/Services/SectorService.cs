@@ -20,13 +20,13 @@ namespace LecturasFENLELIODaldemex.Services
             await _dbService.Setupdb();
             await _dbService.database.InsertAsync(sectorTable);
 
-            return await Task.FromResult(true);
+            return true;
         }
         public async Task<IEnumerable<SectorTable>> GetAllSectoresAsync()
         {
             await _dbService.Setupdb();
-            return await Task.FromResult(new List<SectorTable>(await _dbService.database.Table<SectorTable>()
-                .OrderBy(x=>x.Pos).ToListAsync()));
+            return await _dbService.database.Table<SectorTable>()
+                .OrderBy(x=>x.Pos).ToListAsync();
         }
 
         /// <summary>
