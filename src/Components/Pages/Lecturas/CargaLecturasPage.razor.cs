@@ -14,9 +14,6 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
         [Inject] IApiService _apiService { get; set; }
         public IEnumerable<LecturaTable> listaLecturas;
         public IEnumerable<SectorTable> listaSectores;
-        int id = 1;
-        IList<int> listaSectoresDescargar = new List<int>();
-        public HttpClient httpClient = new HttpClient();
         private int lecturasLeidas;
         private double itemCargados;
         private bool showProgress;

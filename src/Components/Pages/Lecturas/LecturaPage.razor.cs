@@ -50,18 +50,15 @@ public partial class LecturaPage
     [Parameter]
     public int IdDetalle {get; set;}
 
-    int idDetalle =0;
-    int value = 0;
     bool hasInternet =false;
 
     protected override async void OnInitialized()
     {
         base.OnInitialized();
 
-        idDetalle = IdDetalle;
-        if (idDetalle >0)
+        if (IdDetalle >0)
         {
-            lectura = await _repository.GetLecturaAsync(idDetalle);
+            lectura = await _repository.GetLecturaAsync(IdDetalle);
             // The date is overwritten with the device time on every load, whatever value was
             // stored.
             lectura.Fecha = DateTime.Now;
@@ -115,7 +112,7 @@ public partial class LecturaPage
             }
         }
     }
-    private async void CheckInternet()
+    private void CheckInternet()
     {
         if (ConectivityService == null)
             return;
@@ -173,7 +170,7 @@ public partial class LecturaPage
     {
         // Consumo is the current reading minus the previous one. Example: Anterior 1200 and Actual
         // 1250 give 50.
-        lectura.Consumo = actual - Convert.ToInt32(lectura.Anterior);
+        lectura.Consumo = actual - lectura.Anterior;
         StateHasChanged();
     }
     
