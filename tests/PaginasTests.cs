@@ -22,10 +22,10 @@ namespace LecturasFENLELIODaldemex.Tests
             nav.NavigateTo("updateconfig");
             var cut = ctx.Render<UpdateConfigPage>();
             // The loaded row has Usuario "" where the blank one before it has null.
-            cut.WaitForAssertion(() => Assert.Equal(("0", ""), (cut.Find("input[name=Codigo]").GetAttribute("value"), cut.Find("input[name=Medidor]").GetAttribute("value"))));
+            cut.WaitForAssertion(() => Assert.Equal(("0", ""), (cut.Find("input[name=Codigo]").GetAttribute("value"), cut.Find("input[name=Usuario]").GetAttribute("value"))));
 
             cut.Find("input[name=Codigo]").Change("7");
-            cut.Find("input[name=Medidor]").Change("ana");
+            cut.Find("input[name=Usuario]").Change("ana");
             cut.Find("form").Submit();
 
             await Contexto.Hasta(() => nav.Uri == nav.BaseUri);
@@ -76,8 +76,8 @@ namespace LecturasFENLELIODaldemex.Tests
             var cut = ctx.Render<LecturaPage>(p => p.Add(x => x.IdDetalle, 5));
             cut.WaitForAssertion(() => Assert.Contains("Abonado 5", cut.Find("h3").TextContent));
 
-            cut.Find("input[name=Anterior]:not([readonly])").Change("1250");
-            cut.WaitForAssertion(() => Assert.Equal("50", cut.FindAll("input[name=Anterior][readonly]")[1].GetAttribute("value")));
+            cut.Find("input[name=Actual]").Change("1250");
+            cut.WaitForAssertion(() => Assert.Equal("50", cut.Find("input[name=Consumo]").GetAttribute("value")));
 
             cut.Find("form").Submit();
             await Contexto.Hasta(() => ctx.Pagina.Avisos.Any());

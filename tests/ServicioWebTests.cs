@@ -68,7 +68,7 @@ namespace LecturasFENLELIODaldemex.Tests
             var cut = ctx.Render<LecturaPage>(p => p.Add(x => x.IdDetalle, 31));
             cut.WaitForAssertion(() => Assert.Contains("Abonado 31", cut.Find("h3").TextContent));
 
-            cut.Find("input[name=Anterior]:not([readonly])").Change("112");
+            cut.Find("input[name=Actual]").Change("112");
             cut.Find("form").Submit();
 
             await Contexto.Hasta(() => web.Lecturas(3).Single(l => l.codDetalle == 31).lectActual == 112);
@@ -79,7 +79,7 @@ namespace LecturasFENLELIODaldemex.Tests
             ctx.Pagina.Respuesta = false;
             var negativa = ctx.Render<LecturaPage>(p => p.Add(x => x.IdDetalle, 32));
             negativa.WaitForAssertion(() => Assert.Contains("Abonado 32", negativa.Find("h3").TextContent));
-            negativa.Find("input[name=Anterior]:not([readonly])").Change("150");
+            negativa.Find("input[name=Actual]").Change("150");
             negativa.Find("form").Submit();
             await Contexto.Hasta(() => ctx.Pagina.Avisos.Count == 2);
             Assert.StartsWith("Consumo Negativo:", ctx.Pagina.Avisos.Last());
@@ -90,7 +90,7 @@ namespace LecturasFENLELIODaldemex.Tests
             ctx.Renderer.UnhandledSynchronizationException += (_, e) => errores.Add(e.ExceptionObject);
             var sinServicio = ctx.Render<LecturaPage>(p => p.Add(x => x.IdDetalle, 32));
             sinServicio.WaitForAssertion(() => Assert.Contains("Abonado 32", sinServicio.Find("h3").TextContent));
-            sinServicio.Find("input[name=Anterior]:not([readonly])").Change("230");
+            sinServicio.Find("input[name=Actual]").Change("230");
             sinServicio.Find("form").Submit();
             await Contexto.Hasta(() => ctx.Pagina.Avisos.Count == 3);
             // The page does not await the upload: time for it to fail.
