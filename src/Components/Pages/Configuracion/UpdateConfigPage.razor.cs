@@ -1,22 +1,13 @@
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Forms;
-using Microsoft.AspNetCore.Components.Routing;
-using Microsoft.AspNetCore.Components.Web;
 using LecturasFENLELIODaldemex.Data;
 using LecturasFENLELIODaldemex.Interfaces;
 using Radzen;
 using Radzen.Blazor;
-using System.ComponentModel.DataAnnotations;
-using System.ComponentModel.DataAnnotations.Schema;
-using System.Linq.Expressions;
-using System.Text.Json;
-using System.Text.Json.Serialization;
-using ComponentBase = Microsoft.AspNetCore.Components.ComponentBase;
 using Microsoft.Maui.Controls;
 
 namespace LecturasFENLELIODaldemex.Components.Pages.Configuracion;
 
-[Microsoft.AspNetCore.Components.Route("/updateconfig")]
+[Route("/updateconfig")]
 public partial class UpdateConfigPage
 {
     [Inject]

@@ -56,7 +56,7 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
                     }
                     showProgress = false;
 
-                    await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Información", $"Se han Cargado:  {itemCargados} registros", "Ok");
+                    await Application.Current.MainPage.DisplayAlert("Información", $"Se han Cargado:  {itemCargados} registros", "Ok");
                 }
                 Console.WriteLine("Cargar lecturas");
             }
@@ -64,7 +64,7 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
             {
                 Console.WriteLine("ERROR");
                 showProgress = false;
-                await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Error", $"No se pudieron cargar las lecturas: {ex.Message}", "Ok");
+                await Application.Current.MainPage.DisplayAlert("Error", $"No se pudieron cargar las lecturas: {ex.Message}", "Ok");
             }
         }
 
@@ -75,7 +75,7 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
             lecturasLeidas = await _lecturaService.GetCountLecturasbyEstado(1);
             if (lecturasLeidas > 0)
             {
-                if (await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Existen Lecturas", $"Existen lecturas ingresadas en la app. Desea borrarlas y continuar con la carga de lecturas?", "Si", "No"))
+                if (await Application.Current.MainPage.DisplayAlert("Existen Lecturas", $"Existen lecturas ingresadas en la app. Desea borrarlas y continuar con la carga de lecturas?", "Si", "No"))
                 {
                     return true;
                 }

@@ -114,13 +114,13 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
                 {
                     showProgress = false;
                     StateHasChanged();
-                    await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Información", "No hay registros para subir", "Ok");
+                    await Application.Current.MainPage.DisplayAlert("Información", "No hay registros para subir", "Ok");
                 }
                 else
                 {
                     // The alert is awaited, so the upload starts only after the user dismisses it.
                     // The spinner stays visible meanwhile.
-                    await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Información", $"Se van a subir:  {listaLecturas.Count()} registros", "Ok");
+                    await Application.Current.MainPage.DisplayAlert("Información", $"Se van a subir:  {listaLecturas.Count()} registros", "Ok");
                     try
                     {
                         await _apiService.SubirLecturas(listaLecturas);
@@ -129,17 +129,17 @@ namespace LecturasFENLELIODaldemex.Components.Pages.Lecturas
                     {
                         showProgress = false;
                         StateHasChanged();
-                        await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Error", $"No se pudieron subir las lecturas: {ex.Message}", "Ok");
+                        await Application.Current.MainPage.DisplayAlert("Error", $"No se pudieron subir las lecturas: {ex.Message}", "Ok");
                         return;
                     }
                     showProgress = false;
                     StateHasChanged();
-                    await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Información", "Registros subidos", "Ok");
+                    await Application.Current.MainPage.DisplayAlert("Información", "Registros subidos", "Ok");
                 }
             }
             else
             {
-                await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Información", "No hay conexión de Internet", "Ok");
+                await Application.Current.MainPage.DisplayAlert("Información", "No hay conexión de Internet", "Ok");
             }
 
         }
